@@ -1,3 +1,8 @@
+using MelonLoader;
+
+[assembly: MelonInfo(typeof(Park_dingdong.QualityOfLifeMod), Park_dingdong.BuildInfo.ModName, Park_dingdong.BuildInfo.ModVersion, Park_dingdong.BuildInfo.Author)]
+[assembly: MelonGame("Buckethead Entertainment", "RUMBLE")]
+
 namespace Park_dingdong
 {
     /// <summary>
