@@ -79,14 +79,13 @@ namespace Il2CppRUMBLE.MoveSystem
     {
         public Component processableComponent;
 
-        public static Structure FetchFromPool(string kind, Vector3 position)
+        public static void FetchFromPool(string kind, Vector3 position)
         {
             var go = new GameObject(kind);
             go.transform.position = position;
             var structure = go.AddComponent(new Structure());
             structure.processableComponent = go.AddComponent(new Component());
             structure.OnFetchFromPool();
-            return structure;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -19,7 +19,7 @@ namespace MelonLoader
         public static string Scene;
 
         /// <summary>Starts the game anew with the mod that the assembly names in its MelonInfo.</summary>
-        public static MelonMod Load(Assembly assembly)
+        public static void Load(Assembly assembly)
         {
             var info = assembly.GetCustomAttribute<MelonInfo>();
             Scene = null;
@@ -31,7 +31,6 @@ namespace MelonLoader
                 new Harmony(id).PatchAll(assembly);
             Mod.OnLateInitializeMelon();
             UI.instance.Initialize();
-            return Mod;
         }
 
         public static void LoadScene(string name)
