@@ -70,7 +70,7 @@ namespace MelonLoader
             }
             catch (Exception e)
             {
-                Console.WriteLine($"[ERROR] {line.Trim()}: {e.Message}");
+                MelonLogger.Error($"{line.Trim()}: {e.Message}");
             }
         }
     }
