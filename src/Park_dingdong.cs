@@ -232,6 +232,8 @@ namespace Park_dingdong
             // hide the tag at once.
             running = false;
             stopwatch.Start();
+            // The player count of an earlier Park is no guide to the next one.
+            oldint = 1;
           
             if (scenename != "Loader")
             {
@@ -416,8 +418,8 @@ namespace Park_dingdong
 
         /// <summary>
         /// Compares the player count with the count from the previous step. A rise plays the bell
-        /// and a drop plays the end sound. The stored count starts at 1, and a missing manager
-        /// counts as zero players.
+        /// and a drop plays the end sound. The stored count is 1 after each scene load, and a
+        /// missing manager counts as zero players.
         /// </summary>
         private void HandleSound()
         {
@@ -436,7 +438,7 @@ namespace Park_dingdong
                 }
 
                 // The count is stored only while sound is enabled, so re-enabling it compares
-                // against the count from the last time it ran.
+                // against the count from the last time it ran in this scene.
                 oldint = newint;
             }
         }

@@ -61,6 +61,8 @@ public class ModTests : IDisposable
         Run("player Me 0 0 0", "scene Park", "tick");
         Assert.Contains("QOL/bell.mp3", Run("player Bob 5 0 0", "tick"));
         Assert.Contains("QOL/end.mp3", Run("leave Bob", "tick"));
+        Run("player Bob 5 0 0", "tick", "scene Gym", "leave Bob", "scene Park");
+        Assert.DoesNotContain("end.mp3", Run("tick"));
     }
 
     [Fact]
