@@ -31,9 +31,9 @@ namespace Park_dingdong
     public class Validation : ValidationParameters
     {
         int Length;
-        public Validation(int i)
+        public Validation(int length)
         {
-            Length = i;
+            Length = length;
         }
 
         public override bool DoValidation(string Input)
@@ -53,8 +53,8 @@ namespace Park_dingdong
         public int prevhealth = 0;
         public GameObject Name;
 
-        public static int newint = 1;
-        public static int oldint = 1;
+        public static int playercount = 1;
+        public static int prevplayercount = 1;
         public static List<float> distance = new List<float>();
 
         public Stopwatch stopwatch = new Stopwatch();
@@ -121,9 +121,9 @@ namespace Park_dingdong
                             if (go != null && go.transform != null) 
                             {
                                 float dist_player = Vector3.Distance(local_player_pos, go.transform.position);
-                                float dist_opponenent = Vector3.Distance(opponent_player_pos, go.transform.position);
+                                float dist_opponent = Vector3.Distance(opponent_player_pos, go.transform.position);
 
-                                if (dist_player < 3.0f && dist_opponenent > 3.0f)
+                                if (dist_player < 3.0f && dist_opponent > 3.0f)
                                 {
 
                                     // Overwrites any earlier entry for the same pooled object, so
@@ -233,7 +233,7 @@ namespace Park_dingdong
             running = false;
             stopwatch.Start();
             // The player count of an earlier Park is no guide to the next one.
-            oldint = 1;
+            prevplayercount = 1;
           
             if (scenename != "Loader")
             {
@@ -427,19 +427,19 @@ namespace Park_dingdong
             {
                 
                 Players = Calls.Managers.GetPlayerManager()?.AllPlayers ?? new Il2CppSystem.Collections.Generic.List<Il2CppRUMBLE.Players.Player>();
-                newint = Players.Count;
-                if (newint > oldint)
+                playercount = Players.Count;
+                if (playercount > prevplayercount)
                 {
                     AdditionalSounds.PlaySound(("\\QOL\\bell.mp3"));
                 }
-                else if (newint < oldint)
+                else if (playercount < prevplayercount)
                 {
                     AdditionalSounds.PlaySound(("\\QOL\\end.mp3"));
                 }
 
                 // The count is stored only while sound is enabled, so re-enabling it compares
                 // against the count from the last time it ran in this scene.
-                oldint = newint;
+                prevplayercount = playercount;
             }
         }
     }
