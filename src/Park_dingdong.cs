@@ -113,8 +113,8 @@ namespace Park_dingdong
 
 
                             // Distance between Structure and player
-                            local_player_pos = Calls.Players.GetLocalPlayer().Controller.gameObject.transform.GetChild(1).gameObject.transform.position;
-                            opponent_player_pos = Calls.Players.GetEnemyPlayers()[0].Controller.gameObject.transform.GetChild(1).gameObject.transform.position;
+                            local_player_pos = Calls.Players.GetLocalPlayer().Controller.gameObject.transform.GetChild(1).position;
+                            opponent_player_pos = Calls.Players.GetEnemyPlayers()[0].Controller.gameObject.transform.GetChild(1).position;
                             
 
                             
@@ -195,10 +195,10 @@ namespace Park_dingdong
         {
             try
             {
-                Mod.ModName = "QOL_improvements";
+                Mod.ModName = BuildInfo.ModName;
                 Mod.ModVersion = BuildInfo.ModVersion;
                 Mod.SetFolder("QOL");
-                Mod.AddDescription("Description", "", "Quality of life improvements", new Tags { IsSummary = true });
+                Mod.AddDescription("Description", "", BuildInfo.Description, new Tags { IsSummary = true });
                 Sound = Mod.AddToList("Sound", true, 1, "Ring if player joins park and also give output if player leaves.", new Tags { } );
                 Name_tag = Mod.AddToList("Name Tag", true, 2, "Shows the nametag of the opponent in matches if the player got hit.", new Tags { });
                 // The mode setting defaults to 3, which leaves the name tag untouched.
@@ -430,11 +430,11 @@ namespace Park_dingdong
                 playercount = Players.Count;
                 if (playercount > prevplayercount)
                 {
-                    AdditionalSounds.PlaySound(("\\QOL\\bell.mp3"));
+                    AdditionalSounds.PlaySound("\\QOL\\bell.mp3");
                 }
                 else if (playercount < prevplayercount)
                 {
-                    AdditionalSounds.PlaySound(("\\QOL\\end.mp3"));
+                    AdditionalSounds.PlaySound("\\QOL\\end.mp3");
                 }
 
                 // The count is stored only while sound is enabled, so re-enabling it compares
