@@ -12,17 +12,6 @@ using System.Globalization;
 using System.Linq;
 using HarmonyLib;
 
-
-
-
-
-
-
-
-
-
-
-
 namespace Park_dingdong
 {
     /// <summary>
